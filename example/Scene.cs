@@ -30,6 +30,7 @@ public static class Scene
 		foreach (var (name, x, y) in new[] { ("Apple", -4f, 2f), ("Banana", 4f, 2f), ("Carrot", -4f, -2f) })
 		{
 			var fruit = Make(name, new Vector3(x, y, 0));
+			fruit.layer = 8;
 			fruit.AddComponent<Collider>();
 			fruit.AddComponent<Animator>(a => { a.clip = Clip("Play", 1, false, (1, "Stop_Anim")); a.playWhile = "Play"; });
 			fruit.AddComponent<StopAnim>();

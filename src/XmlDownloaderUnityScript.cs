@@ -112,11 +112,12 @@ public class XmlDownloaderUnityScript : MonoBehaviour
 			
 			MemoryStream ms = new MemoryStream(_myClient.bytes);
 			
-			maDocument = new XmlDocument();
+			XmlDocument _document = new XmlDocument();
 			// With no resolver, the downloaded XML cannot make the document fetch external DTDs or
 			// entities.
-			maDocument.XmlResolver = null;
-			maDocument.Load(ms);
+			_document.XmlResolver = null;
+			_document.Load(ms);
+			maDocument = _document;
 			// The element named after this app holds the background image URL as child 0 and
 			// comma-separated colour values as child 1. Without it a 1x1 placeholder sprite is
 			// made, so callbacks get a non-null background in that case.
@@ -169,8 +170,8 @@ public class XmlDownloaderUnityScript : MonoBehaviour
 			return;
 		}
 		Debug.Log("isLoadingInterstialAd="+isLoadingInterstialAd);
-		// The flag stays set until AdClickedOrCloseBtnClicked, so repeat calls start no parallel
-		// download and don't replace an ad that is still on screen.
+		// The flag stays set until AdClickedOrCloseBtnClicked or a failed download, so repeat calls
+		// start no parallel download and don't replace an ad that is still on screen.
 		if(!isLoadingInterstialAd)
 		{
 			Debug.Log("Downloading Interstitial");
@@ -223,13 +224,14 @@ public class XmlDownloaderUnityScript : MonoBehaviour
 		
 		XmlNodeList _nodeList;
 		// Re-rolls until the entry is not this app and not the one shown last. E.g. with 3 entries
-		// and index 1 shown last, only 0 or 2 can be accepted.
+		// and index 1 shown last, only 0 or 2 can be accepted; the last one only if it is all there is.
+		bool _onlyOne = Enumerable.Range(1,totalNumbOfBgAppsAvailableInXML).Count(i => maDocument.GetElementsByTagName("IntstialApp"+i)[0].ChildNodes.Item(4).InnerText != theseAppUniqueName) < 2;
 		do{
 			appNumber = UnityEngine.Random.Range(0,totalNumbOfBgAppsAvailableInXML);
 			appName = "IntstialApp"+(appNumber+1); //App1,App2,to App(totalNumbOfAppsAvaialbeInXML)  
 			_nodeList = maDocument.GetElementsByTagName(appName);
 			_uniqueName = _nodeList[0].ChildNodes.Item(4).InnerText;//5th node is for uniqueAppName
-		}while(_uniqueName == theseAppUniqueName || appNumber == currentInterstialAdNumb);
+		}while(_uniqueName == theseAppUniqueName || (appNumber == currentInterstialAdNumb && !_onlyOne));
 		
 		Debug.Log("Unique Name interStial "+appNumber+" and current Inter Numbe "+currentInterstialAdNumb);
 		currentInterstialAdNumb = appNumber;
@@ -277,6 +279,7 @@ public class XmlDownloaderUnityScript : MonoBehaviour
 		{
 			Debug.Log("Error while downloading icon Img"+ _interstialDlingClient.error + " and iconImg Url "+_downloadImgLinkName);
 			interstialImgDownloaded = false;
+			isLoadingInterstialAd = false;
 			if(finishedLoading != null){
 				finishedLoading(false);
 			}

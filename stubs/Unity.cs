@@ -86,6 +86,7 @@ namespace UnityEngine
 		internal List<Component> comps = new List<Component>();
 		internal bool active = true, kept;
 		public Transform transform;
+		public int layer;
 
 		public GameObject(string name)
 		{
@@ -239,10 +240,10 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity)
+		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = -1)
 		{
 			hit = new RaycastHit { distance = maxDistance };
-			foreach (var c in Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.comps.OfType<Collider>()))
+			foreach (var c in Engine.objects.Where(o => o.activeInHierarchy && (layerMask >> o.layer & 1) == 1).SelectMany(o => o.comps.OfType<Collider>()))
 			{
 				var o = ray.origin - c.transform.position;
 				float b = Vector3.Dot(o, ray.direction), d = b * b - Vector3.Dot(o, o) + c.radius * c.radius;

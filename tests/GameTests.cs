@@ -109,6 +109,7 @@ public class GameTests : StartTest
 	[Fact]
 	public void TapPlaysTheAnimationUntilItsEndEvent()
 	{
+		GameObject.Find("Signpost").transform.position = new Vector3(-2, 1, -5);
 		Do("tap 192 404");
 		Assert.True(Animator("Apple").GetBool("Play"));
 		Do("wait 1.1");

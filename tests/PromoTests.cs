@@ -70,6 +70,10 @@ public class PromoTests : StartTest
 		Do("ad", "moreapps");
 		Assert.Contains("madocument null", Log);
 		WaitFor("finishedDownloadingXML(False)");
+		Program.Start(Feed("</feed>", ""));
+		Do("moreapps");
+		Assert.Throws<System.Xml.XmlException>(() => WaitFor("?"));
+		Do("moreapps");
 	}
 
 	[Fact]
@@ -82,6 +86,8 @@ public class PromoTests : StartTest
 		Program.Start(Feed("ipad.png", "missing.png"));
 		Do("moreapps");
 		WaitFor("finishedLoading(False)");
+		Do("ad");
+		WaitFor("finishedLoading(False)", 2);
 	}
 
 	[Fact]
@@ -96,6 +102,11 @@ public class PromoTests : StartTest
 		var names = Regex.Matches(Log, @"finishedLoading\(True\).* name (.+)").Select(m => m.Groups[1].Value.Trim()).ToList();
 		Assert.DoesNotContain("Train App", names);
 		Assert.All(names.Skip(1).Zip(names), pair => Assert.NotEqual(pair.First, pair.Second));
+		Program.Start(Feed("BGApps>3", "BGApps>2"));
+		Do("moreapps");
+		WaitFor("finishedLoading(True)", 7);
+		Do("adclose", "ad");
+		WaitFor("finishedLoading(True)", 8);
 	}
 
 	[Theory]
