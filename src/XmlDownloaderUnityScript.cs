@@ -290,6 +290,7 @@ public class XmlDownloaderUnityScript : MonoBehaviour
 			// image size. Both sprites share this one texture.
 			Texture2D _myTexture = new Texture2D(1,1);
 			_interstialDlingClient.LoadImageIntoTexture(_myTexture);
+			if(interstialImg != null) Destroy(interstialImg.texture);
 			interstialImg = null;
 			interstialImg2 = null;
 			

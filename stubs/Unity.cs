@@ -449,7 +449,6 @@ namespace UnityEngine
 			var image = ImageResult.FromMemory(bytes, ColorComponents.RedGreenBlueAlpha);
 			texture.width = image.Width;
 			texture.height = image.Height;
-			texture.pixels = image.Data;
 		}
 	}
 
@@ -458,7 +457,6 @@ namespace UnityEngine
 	public class Texture2D : Object
 	{
 		public int width, height;
-		public byte[] pixels;
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
@@ -466,7 +464,6 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			pixels = new byte[width * height * 4];
 		}
 	}
 
