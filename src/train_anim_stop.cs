@@ -6,9 +6,9 @@ public GameObject trainbtnplay;
 public AudioSource sounds;
 public AudioClip[] clip;
 public Animator wheelanimator,wheelanimator1,wheelanimator2,wheelanimator3;
-private int a;
+private int stopIndex;
 
-string[] animalsound = {"","Apple","Banana","Grapes","Kiwi","Orange","Pear","Papaya","Plum","Pineapple","Cherry","Strawberry","Watermelon","Cabbage","Carrot","Onion","Garlic","Turnip","Tomato","Potato","Capsicum","Chilli","Corn","Eggplant"};
+string[] stopNames = {"","Apple","Banana","Grapes","Kiwi","Orange","Pear","Papaya","Plum","Pineapple","Cherry","Strawberry","Watermelon","Cabbage","Carrot","Onion","Garlic","Turnip","Tomato","Potato","Capsicum","Chilli","Corn","Eggplant"};
 
 // Use this for initialization
 void Start () {
@@ -30,15 +30,15 @@ void Start () {
 		trainbtnplay.SetActive (true);
 		
 		
-		sounds.clip = clip [a];
+		sounds.clip = clip [stopIndex];
 		sounds.Play ();
 		
-		// a cycles from 0 to animalsound.Length - 1 (0 to 23), so clip must have at least 24
+		// stopIndex cycles from 0 to stopNames.Length - 1 (0 to 23), so clip must have at least 24
 		// entries, one per position.
-		if (a == animalsound.Length-1) {	
-			a=0;
+		if (stopIndex == stopNames.Length-1) {	
+			stopIndex=0;
 		} else {
-			a++;
+			stopIndex++;
 		}
 	}
 	
