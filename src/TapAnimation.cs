@@ -16,7 +16,7 @@ public class TapAnimation : MonoBehaviour
 		if(Input.GetMouseButtonDown(0))
 		{
 			myray = Camera.main.ScreenPointToRay(Input.mousePosition);
-			if(Physics.Raycast(myray, out hit, float.PositiveInfinity, (int)DetectionLayer))
+			if(Physics.Raycast(myray, out hit, float.PositiveInfinity, DetectionLayer))
 			{
 				if (hit.collider.gameObject.GetComponent<Animator>() != null) {
 					hit.collider.gameObject.GetComponent<Animator>().SetBool("Play" , true);		
