@@ -373,7 +373,6 @@ public class XmlDownloaderUnityScript : MonoBehaviour
 		
 		string _txtTodisplay = null;
 		
-		char[] _charToSep = null;
 		string[] colorValues = null;
 		
 		
@@ -381,8 +380,7 @@ public class XmlDownloaderUnityScript : MonoBehaviour
 		
 		if(isBgImgPresent)
 		{
-			_charToSep = new char []{','};
-			colorValues = maDocument.GetElementsByTagName(theseAppUniqueName)[0].ChildNodes.Item(1).InnerText.Split(_charToSep); 
+			colorValues = maDocument.GetElementsByTagName(theseAppUniqueName)[0].ChildNodes.Item(1).InnerText.Split(','); 
 		}
 		_downloadImgLinkName = _nodeList[0].ChildNodes.Item(0).InnerText;//_downloadImgLinkName is for image	
 		
