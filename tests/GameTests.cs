@@ -78,7 +78,7 @@ public class GameTests : StartTest
 		float stoodAt = TrainClip.time;
 		Do("click TrainPlay");
 		Assert.True(TrainClip.speed == 1 && Animator("Wheel2").enabled && !Active("TrainPlay"));
-		Assert.Equal(stoodAt + 0.02f, TrainClip.time, 3);
+		Assert.Equal(stoodAt + Engine.deltaTime, TrainClip.time, 3);
 	}
 
 	[Fact]
